@@ -1,0 +1,29 @@
+using Dalnevia.Language.Resources;
+using System.Resources;
+
+namespace Dalnevia.Pdf.Invoice
+{
+    /// <summary>
+    /// Mapping of type codes to text
+    /// </summary>
+    internal class TypeCodeMapping
+    {
+        public const string ResourcePrefix = "type";
+
+        /// <summary>
+        /// Map type codes to textual representation
+        /// </summary>
+        /// <param name="typeCode">Type code</param>
+        /// <returns>Textual representation</returns>
+        public static string Map(string? typeCode)
+        {
+            if (string.IsNullOrWhiteSpace(typeCode))
+                return string.Empty;
+
+            ResourceManager mngr = Resources.ResourceManager;
+            // The key is "type" plus the trimmed code. An unknown code gives the empty string, not
+            // the code.
+            return mngr.GetString(ResourcePrefix + typeCode.Trim(), Resources.Culture) ?? string.Empty;
+        }
+    }
+}
