@@ -4,14 +4,14 @@ using System.Text;
 
 namespace Dalnevia.Pdf.Invoice
 {
-    internal class DecimalExtensions
+    internal static class DecimalExtensions
     {
         /// <summary>
         /// Unit price and net line total need more precision than 2 decimals,
         /// but a whole quantity is shown without fake cents. The cap keeps
         /// the format string compact when unit price has many natural digits.
         /// </summary>
-        public static string? PrecFmt(decimal value)
+        public static string? PrecFmt(this decimal value)
         {
             StringBuilder fraction = new();
             decimal x = value;

@@ -6,7 +6,7 @@ namespace Dalnevia.Pdf.Invoice
     /// <summary>
     /// Mapping of type codes to text
     /// </summary>
-    internal class TypeCodeMapping
+    internal static class TypeCodeMapping
     {
         public const string ResourcePrefix = "type";
 
@@ -15,7 +15,7 @@ namespace Dalnevia.Pdf.Invoice
         /// </summary>
         /// <param name="typeCode">Type code</param>
         /// <returns>Textual representation</returns>
-        public static string Map(string? typeCode)
+        public static string Map(this string? typeCode)
         {
             if (string.IsNullOrWhiteSpace(typeCode))
                 return string.Empty;

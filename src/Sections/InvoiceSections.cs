@@ -12,6 +12,7 @@ public static class InvoiceSections
         [
             new HeaderSection(),
             new PartiesSection(),
+            new BuyerElectronicAddressSection(),
             new ReferencesSection(),
             new TradeAgreementSection(),
             new LineItemsSection(),
