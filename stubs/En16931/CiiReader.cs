@@ -116,7 +116,7 @@ internal static class CiiReader
             BuyerAccountingReference = settlement.Str("ReceivableSpecifiedTradeAccountingAccount/ID"),
             Allowances = allowancesCharges.FindAll(a => !a.IsCharge),
             Charges = allowancesCharges.FindAll(a => a.IsCharge),
-            Vat = new LineVat { Rate = taxes.FirstOrDefault()?.RatePercent, CategoryCode = taxes.FirstOrDefault()?.CategoryCode },
+            Vat = LineVat(taxes),
             Price = new PriceDetails
             {
                 NetPrice = net.Dec("ChargeAmount"),

@@ -178,6 +178,10 @@ internal static class Mapping
         FileName = binary.Attr("", "filename"),
     };
 
+    /// <summary>The line's VAT: rate and category of its first tax.</summary>
+    public static LineVat LineVat(List<TaxDetail> taxes) =>
+        taxes.FirstOrDefault() is { } first ? new() { Rate = first.RatePercent, CategoryCode = first.CategoryCode } : new();
+
     /// <summary>A VAT breakdown entry from its tax element read in full.</summary>
     public static VatBreakdownEntry Vat(TaxDetail tax) => new()
     {

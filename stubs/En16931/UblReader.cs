@@ -113,7 +113,7 @@ internal static class UblReader
             BuyerAccountingReference = line.Str("cbc:AccountingCost"),
             Allowances = allowancesCharges.FindAll(a => !a.IsCharge),
             Charges = allowancesCharges.FindAll(a => a.IsCharge),
-            Vat = new LineVat { Rate = taxes.FirstOrDefault()?.RatePercent, CategoryCode = taxes.FirstOrDefault()?.CategoryCode },
+            Vat = LineVat(taxes),
             Price = new PriceDetails
             {
                 NetPrice = price.Dec("cbc:PriceAmount"),

@@ -60,19 +60,12 @@ internal static class Pages
     public const double Width = 595.28, Height = 841.89, Margin = 36;
 
     private static readonly object FontLock = new();
-    private static bool fontsSet;
 
     /// <summary>A MigraDoc document with one A4 section, 12-point DejaVu Sans text.</summary>
     public static (MDocument, Section) Create()
     {
         lock (FontLock)
-        {
-            if (!fontsSet)
-            {
-                GlobalFontSettings.FontResolver ??= new DejaVuFonts();
-                fontsSet = true;
-            }
-        }
+            GlobalFontSettings.FontResolver ??= new DejaVuFonts();
         var document = new MDocument();
         var normal = document.Styles[StyleNames.Normal]!;
         normal.Font.Name = "DejaVu Sans";

@@ -30,7 +30,7 @@ internal static class TestPdf
     public static string Write(InvoiceWriter writer, string language = "en")
     {
         Language(language);
-        string output = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".pdf");
+        string output = TempPdf();
         writer.Write(output);
         return Text(output);
     }
@@ -39,7 +39,7 @@ internal static class TestPdf
     public static string Render(En16931.Model.Invoice invoice, params IInvoiceSection[] sections)
     {
         Language("en");
-        string output = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".pdf");
+        string output = TempPdf();
         var pdf = new iText.Kernel.Pdf.PdfDocument(new iText.Kernel.Pdf.PdfWriter(output));
         var document = new iText.Layout.Document(pdf);
         pdf.AddNewPage();
@@ -52,6 +52,8 @@ internal static class TestPdf
         return Text(output);
     }
 
+    private static string TempPdf() => Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".pdf");
+
     public static string Text(string pdf)
     {
         using var document = UglyToad.PdfPig.PdfDocument.Open(pdf);
@@ -61,7 +63,7 @@ internal static class TestPdf
     /// <summary>A one-page PDF that carries the given files, made with PDFsharp.</summary>
     public static string Attach(params (string Name, byte[] Data)[] files)
     {
-        string output = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".pdf");
+        string output = TempPdf();
         using var pdf = new PdfSharp.Pdf.PdfDocument();
         pdf.AddPage();
         foreach (var (name, data) in files)
