@@ -84,12 +84,21 @@ namespace Dalnevia.Pdf.Invoice
         /// </summary>
         public IReadOnlyList<Dalnevia.Pdf.ERechnung.AttachmentDescriptor> GetAttachments()
         {
-            // The context is set only by Write, so before Write this list starts empty. The list
-            // is copied, but the descriptors are shared, so filling Data below changes the
-            // context's descriptors too.
+            // The context is set only by Write, so before Write this list starts empty. The
+            // descriptors are copied, so filling Data below leaves the context's descriptors as
+            // they were and a second call matches the same files again.
             List<Dalnevia.Pdf.ERechnung.AttachmentDescriptor> result =
                 new List<Dalnevia.Pdf.ERechnung.AttachmentDescriptor>(
-                    context?.Attachments ?? new List<Dalnevia.Pdf.ERechnung.AttachmentDescriptor>());
+                    (context?.Attachments ?? new List<Dalnevia.Pdf.ERechnung.AttachmentDescriptor>())
+                        .Select(attachment => new Dalnevia.Pdf.ERechnung.AttachmentDescriptor()
+                        {
+                            Name = attachment.Name,
+                            ReferenceId = attachment.ReferenceId,
+                            Uri = attachment.Uri,
+                            Data = attachment.Data,
+                            MimeType = attachment.MimeType,
+                            FileName = attachment.FileName,
+                        }));
 
             if (embeddedFiles.Count == 0)
             {
@@ -224,12 +233,19 @@ namespace Dalnevia.Pdf.Invoice
             // The context is built here, so GetAttachments reflects the invoice's own attachments
             // only after Write.
             context = new InvoiceContext(invoice, sourceFile);
-            foreach (IInvoiceSection section in Sections)
+            try
             {
-                section.Write(document, context);
+                foreach (IInvoiceSection section in Sections)
+                {
+                    section.Write(document, context);
+                }
             }
-            // Closing the document also closes the PDF and writes the file.
-            document.Close();
+            finally
+            {
+                // Closing the document also closes the PDF and writes the file, even when a
+                // section fails, so the output file is not left open.
+                document.Close();
+            }
         }
     }
 }

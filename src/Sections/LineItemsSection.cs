@@ -42,9 +42,9 @@ namespace Dalnevia.Pdf.Invoice.Sections
                 table.AddCell(new ItemCell(line.Id ?? $"({position})"));
                 table.AddCell(new ItemCell(BuildDescription(line)));
 
-                // A missing rate or tax type leaves an empty gap, e.g. "19.00% VAT S" or "%  S"
+                // A missing rate or tax type leaves an empty gap, e.g. "19.00% VAT S" or "  S"
                 // with both absent; only the first extended tax detail is used here.
-                table.AddCell(new ItemCell($"{line.Vat.Rate?.ToString("0.00")}% " + (lineTax?.TypeCode.ToTaxTypeName()) + " " + line.Vat.CategoryCode.ToTaxCategoryName()));
+                table.AddCell(new ItemCell((line.Vat.Rate == null ? "" : $"{line.Vat.Rate:0.00}% ") + (lineTax?.TypeCode.ToTaxTypeName()) + " " + line.Vat.CategoryCode.ToTaxCategoryName()));
 
                 // The trailing space is always emitted, so a quantity without a unit ends in a
                 // blank.
@@ -179,7 +179,7 @@ namespace Dalnevia.Pdf.Invoice.Sections
             // Typed notes replace the plain note; both are never rendered together.
             foreach (InvoiceNote note in NotesOf(line))
             {
-                sb.AppendLine($"{CodeText.Describe(CodeLists.NoteSubject, note.SubjectCode)} {CodeText.Describe(CodeLists.NoteSubject, note.Extensions?.ContentCode)} {note.Text}");
+                sb.AppendLine($"{CodeText.Describe(CodeLists.NoteSubject, note.SubjectCode)} {note.Extensions?.ContentCode} {note.Text}");
             }
 
             // The invoice line's references.

@@ -29,14 +29,14 @@ internal sealed class TotalsSection : IInvoiceSection
 
         var totals = context.Core.Totals;
         // Row order follows the calculation from line total through allowances, charges and tax to
-        // the amount due.
+        // the total, then the paid amount and rounding to the amount due.
         AddRow(table, Resources.Positionssumme, totals.LineTotalAmount);
-        AddRow(table, Resources.prepaid,        totals.PaidAmount);
         AddRow(table, Resources.allowance,      totals.AllowanceTotalAmount);
         AddRow(table, Resources.charge,         totals.ChargeTotalAmount);
         AddRow(table, Resources.taxBasis,       totals.TaxExclusiveAmount);
         AddTaxRows(table, totals);
         AddRow(table, Resources.totalSum,       totals.TaxInclusiveAmount);
+        AddRow(table, Resources.prepaid,        totals.PaidAmount);
         AddRow(table, Resources.roundingAmount, totals.RoundingAmount);
         AddRow(table, Resources.payableAmount,  totals.DuePayableAmount);
 

@@ -79,6 +79,9 @@ public class JobTests
         Assert.Equal(terms, attachments[2].Data);
         Assert.Equal(photo, attachments[3].Data);
         Assert.Equal(extra, attachments[4].Data);
+        // A second call lists the same files, none of them twice.
+        Assert.Equal(attachments.Select(attachment => attachment.FileName),
+            writer.GetAttachments().Select(attachment => attachment.FileName));
     }
 
     [Fact]
