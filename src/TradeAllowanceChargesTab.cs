@@ -46,14 +46,14 @@ namespace Dalnevia.Pdf.Invoice
                 tab.AddCell(new ItemCell(item.Reason ?? ""));
                 // A missing amount shows "--".
                 tab.AddCell(new ItemCellRight(Fmt.ToString(item.Amount, "#,0.00") ?? ""));
-                tab.AddCell(new ItemCellRight(item.Percentage == null ? "" : $"{item.Percentage}%"));
+                tab.AddCell(new ItemCellRight(Fmt.ToStringWithUnit(item.Percentage, "G", "%")));
                 tab.AddCell(new ItemCellRight(Fmt.ToString(item.BaseAmount, "#,0.00") ?? ""));
 
                 StringBuilder sb = new StringBuilder();
                 // The tax cell stays empty when neither rate nor category is given; rate 19 with
                 // category "S" reads "19.00% S".
                 if (item.VatCategoryCode != null || item.VatRate != null)
-                    sb.Append($"{(item.VatRate == null ? "" : $"{item.VatRate:0.00}% ")}{item.VatCategoryCode ?? String.Empty}");
+                    sb.Append($"{Fmt.ToStringWithUnit(item.VatRate, "0.00", "% ")}{item.VatCategoryCode ?? String.Empty}");
                 // A plain string cell, so it takes the table's default font and padding, not
                 // ItemCell's.
                 tab.AddCell(sb.ToString());

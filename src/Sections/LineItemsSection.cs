@@ -44,7 +44,7 @@ namespace Dalnevia.Pdf.Invoice.Sections
 
                 // A missing rate or tax type leaves an empty gap, e.g. "19.00% VAT S" or "  S"
                 // with both absent; only the first extended tax detail is used here.
-                table.AddCell(new ItemCell((line.Vat.Rate == null ? "" : $"{line.Vat.Rate:0.00}% ") + (lineTax?.TypeCode.ToTaxTypeName()) + " " + line.Vat.CategoryCode.ToTaxCategoryName()));
+                table.AddCell(new ItemCell(Fmt.ToStringWithUnit(line.Vat.Rate, "0.00", "% ") + (lineTax?.TypeCode.ToTaxTypeName()) + " " + line.Vat.CategoryCode.ToTaxCategoryName()));
 
                 // The trailing space is always emitted, so a quantity without a unit ends in a
                 // blank.
