@@ -124,8 +124,8 @@ namespace Dalnevia.Pdf.Invoice
         {
             // Body text is 10 points against the 12-point title; no line break is added, so
             // callers end their own lines.
-            Text invoice_no = new Text(text).SetFontSize(10f);
-            Add(invoice_no);
+            Text body_text = new Text(text).SetFontSize(10f);
+            Add(body_text);
         }
 
         /// <summary>

@@ -41,8 +41,8 @@ namespace Dalnevia.Pdf.Invoice
         {
             foreach (AllowanceCharge item in charges)
             {
-                string xgs = item.IsCharge ? Resources.Zuschlag : Resources.Abschlag;
-                tab.AddCell(new ItemCell(xgs));
+                string kind = item.IsCharge ? Resources.Zuschlag : Resources.Abschlag;
+                tab.AddCell(new ItemCell(kind));
                 tab.AddCell(new ItemCell(item.Reason ?? ""));
                 // A missing amount shows "--".
                 tab.AddCell(new ItemCellRight(Fmt.ToString(item.Amount, "#,0.00") ?? ""));

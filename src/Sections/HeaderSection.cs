@@ -43,8 +43,8 @@ internal sealed class HeaderSection : IInvoiceSection
         // Date, number and order reference are right-aligned and each is shown only when present.
         if (invoice.IssueDate is not null)
         {
-                var idstr = invoice.IssueDate.Value.ToString("d");
-                var paragraph = new Paragraph(Resources.docDate + ": " + idstr)
+                var issueDate = invoice.IssueDate.Value.ToString("d");
+                var paragraph = new Paragraph(Resources.docDate + ": " + issueDate)
                     .SetTextAlignment(TextAlignment.RIGHT)
                     .SetFontSize(12);
                 doc.Add(paragraph);      

@@ -102,16 +102,16 @@ internal sealed class TradeAgreementSection : IInvoiceSection
         if (docs.Count > 0)
         {
             AddReference($"{Resources.Dokumente}:");
-            foreach (var doc2 in docs)
+            foreach (var document in docs)
             {
                 var group = new Table(6);
                 group.SetBorder(Border.NO_BORDER);
                 group.AddCell(new Cell().Add(new Paragraph("*")).SetBorder(Border.NO_BORDER));
-                group.AddCell(new Cell().Add(new Paragraph(doc2.Reference ?? "")).SetBorder(Border.NO_BORDER));
-                group.AddCell(new Cell().Add(new Paragraph(doc2.Name ?? "")).SetBorder(Border.NO_BORDER));
-                group.AddCell(new Cell().Add(new Paragraph($"{doc2.IssueDate}")).SetBorder(Border.NO_BORDER));
-                group.AddCell(new Cell().Add(new Paragraph(doc2.Uri ?? "")).SetBorder(Border.NO_BORDER));
-                group.AddCell(new Cell().Add(new Paragraph($"{Resources.pos} {doc2.LineId}")).SetBorder(Border.NO_BORDER));
+                group.AddCell(new Cell().Add(new Paragraph(document.Reference ?? "")).SetBorder(Border.NO_BORDER));
+                group.AddCell(new Cell().Add(new Paragraph(document.Name ?? "")).SetBorder(Border.NO_BORDER));
+                group.AddCell(new Cell().Add(new Paragraph($"{document.IssueDate}")).SetBorder(Border.NO_BORDER));
+                group.AddCell(new Cell().Add(new Paragraph(document.Uri ?? "")).SetBorder(Border.NO_BORDER));
+                group.AddCell(new Cell().Add(new Paragraph($"{Resources.pos} {document.LineId}")).SetBorder(Border.NO_BORDER));
 
                 agreementGroup.Add(group);
                 count++;
