@@ -35,7 +35,6 @@ namespace Dalnevia.Pdf.Invoice
         {
             // The cast throws InvalidCastException for any event that is not a PdfDocumentEvent.
             PdfDocumentEvent docEvent = (PdfDocumentEvent)ev;
-            PdfDocument pdfDoc = docEvent.GetDocument();
             PdfPage page = docEvent.GetPage();
             PdfCanvas pdfCanvas = new PdfCanvas(page);
 
@@ -51,7 +50,6 @@ namespace Dalnevia.Pdf.Invoice
         public void OnEvent(IEvent @event)
         {
             PdfDocumentEvent docEvent = (PdfDocumentEvent)@event;
-            PdfDocument pdfDoc = docEvent.GetDocument();
             PdfPage page = docEvent.GetPage();
             PdfCanvas pdfCanvas = new PdfCanvas(page);
 

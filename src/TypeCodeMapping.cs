@@ -1,5 +1,4 @@
 using Dalnevia.Language.Resources;
-using System.Resources;
 
 namespace Dalnevia.Pdf.Invoice
 {
@@ -20,10 +19,9 @@ namespace Dalnevia.Pdf.Invoice
             if (string.IsNullOrWhiteSpace(typeCode))
                 return string.Empty;
 
-            ResourceManager mngr = Resources.ResourceManager;
             // The key is "type" plus the trimmed code. An unknown code gives the empty string, not
             // the code.
-            return mngr.GetString(ResourcePrefix + typeCode.Trim(), Resources.Culture) ?? string.Empty;
+            return Resources.ResourceManager.GetString(ResourcePrefix + typeCode.Trim(), Resources.Culture) ?? string.Empty;
         }
     }
 }

@@ -46,9 +46,7 @@ internal sealed class TradeAgreementSection : IInvoiceSection
 
         if (ext?.DeliveryNote is { } dn)
         {
-            // The null-forgiving operator is unnecessary here; an interpolated string is never
-            // null.
-            AddItem($"{Resources.Lieferschein}: {CoreText.FormatGroup(dn.Reference, dn.Name, dn.Uri, $"{dn.IssueDate}"!)}");
+            AddItem($"{Resources.Lieferschein}: {CoreText.FormatGroup(dn.Reference, dn.Name, dn.Uri, $"{dn.IssueDate}")}");
         }
 
         if (invoice.Delivery?.ActualDeliveryDate is not null)

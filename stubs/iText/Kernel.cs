@@ -20,16 +20,9 @@ namespace iText.Kernel.Pdf.Event
     /// <summary>An event about one page of a document.</summary>
     public class PdfDocumentEvent : iText.Commons.Actions.IEvent
     {
-        private readonly PdfDocument document;
         private readonly PdfPage page;
 
-        internal PdfDocumentEvent(PdfDocument document, PdfPage page)
-        {
-            this.document = document;
-            this.page = page;
-        }
-
-        public PdfDocument GetDocument() => document;
+        internal PdfDocumentEvent(PdfPage page) => this.page = page;
 
         public PdfPage GetPage() => page;
     }
