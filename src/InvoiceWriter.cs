@@ -82,15 +82,15 @@ namespace Dalnevia.Pdf.Invoice
         /// An attachment without data takes its content from the embedded
         /// file it points at.
         /// </summary>
-        public IReadOnlyList<Dalnevia.Pdf.ERechnung.AttachmentDescriptor> GetAttachments()
+        public IReadOnlyList<AttachmentDescriptor> GetAttachments()
         {
             // The context is set only by Write, so before Write this list starts empty. The
             // descriptors are copied, so filling Data below leaves the context's descriptors as
             // they were and a second call matches the same files again.
-            List<Dalnevia.Pdf.ERechnung.AttachmentDescriptor> result =
-                new List<Dalnevia.Pdf.ERechnung.AttachmentDescriptor>(
-                    (context?.Attachments ?? new List<Dalnevia.Pdf.ERechnung.AttachmentDescriptor>())
-                        .Select(attachment => new Dalnevia.Pdf.ERechnung.AttachmentDescriptor()
+            List<AttachmentDescriptor> result =
+                new List<AttachmentDescriptor>(
+                    (context?.Attachments ?? new List<AttachmentDescriptor>())
+                        .Select(attachment => new AttachmentDescriptor()
                         {
                             Name = attachment.Name,
                             ReferenceId = attachment.ReferenceId,
@@ -106,7 +106,7 @@ namespace Dalnevia.Pdf.Invoice
             }
 
             List<EmbeddedFile> open = new List<EmbeddedFile>(embeddedFiles);
-            foreach (Dalnevia.Pdf.ERechnung.AttachmentDescriptor attachment in result)
+            foreach (AttachmentDescriptor attachment in result)
             {
                 // Only attachments without content are matched; one that has data keeps it and
                 // claims no embedded file.
@@ -127,7 +127,7 @@ namespace Dalnevia.Pdf.Invoice
             // Whatever no attachment took is listed on its own, named after the file.
             foreach (EmbeddedFile file in open)
             {
-                result.Add(new Dalnevia.Pdf.ERechnung.AttachmentDescriptor()
+                result.Add(new AttachmentDescriptor()
                 {
                     FileName = file.Name ?? string.Empty,
                     Name = file.Name,
@@ -146,7 +146,7 @@ namespace Dalnevia.Pdf.Invoice
         /// Taken once, so the file is not listed twice.
         /// </summary>
         private static EmbeddedFile? TakeFileFor(
-            Dalnevia.Pdf.ERechnung.AttachmentDescriptor attachment, List<EmbeddedFile> open)
+            AttachmentDescriptor attachment, List<EmbeddedFile> open)
         {
             string wanted = EmbeddedFileNameOf(attachment);
             if (wanted.Length == 0)
@@ -198,7 +198,7 @@ namespace Dalnevia.Pdf.Invoice
             return found;
         }
 
-        private static string EmbeddedFileNameOf(Dalnevia.Pdf.ERechnung.AttachmentDescriptor attachment)
+        private static string EmbeddedFileNameOf(AttachmentDescriptor attachment)
         {
             string uri = attachment.Uri ?? string.Empty;
             // The text after "#ef=" names the file, found case-insensitively: "x.pdf#ef=a.xml"
@@ -226,8 +226,8 @@ namespace Dalnevia.Pdf.Invoice
             PdfDocument pdfDoc;
             Document document;
 
-            pdfDoc = new iText.Kernel.Pdf.PdfDocument(new PdfWriter(outputFileName));
-            document = new iText.Layout.Document(pdfDoc);
+            pdfDoc = new PdfDocument(new PdfWriter(outputFileName));
+            document = new Document(pdfDoc);
 
             pdfDoc.AddNewPage();
             // The context is built here, so GetAttachments reflects the invoice's own attachments

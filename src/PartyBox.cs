@@ -58,32 +58,32 @@ namespace Dalnevia.Pdf.Invoice
                 AddText(CoreText.FormatAddress(party.PostalAddress) + "\n");
 
             // The first identifier that carries a value, with its scheme named.
-            En16931.Model.Identifier? identifier =
+            Identifier? identifier =
                 party.Identifiers.FirstOrDefault(entry => !string.IsNullOrWhiteSpace(entry?.Value));
             // Only the first identifier with a value is printed; null entries and entries without
             // a value are passed over.
             if (identifier != null)
-                AddText($"ID: {CodeText.Name(En16931.Codes.CodeLists.IdentifierScheme, identifier.SchemeId)}"
+                AddText($"ID: {CodeText.Name(CodeLists.IdentifierScheme, identifier.SchemeId)}"
                     + $" {identifier.Value}\n");
 
             foreach (Identifier entry in party.Extensions?.TaxRegistrations ?? new List<Identifier>())
             {
                 // Tax registrations without a value are left out.
                 if (!string.IsNullOrWhiteSpace(entry.Value))
-                    AddText($"{Resources.SteuerId}: {CodeText.Name(En16931.Codes.CodeLists.IdentifierScheme, entry.SchemeId)} {entry.Value}\n");
+                    AddText($"{Resources.SteuerId}: {CodeText.Name(CodeLists.IdentifierScheme, entry.SchemeId)} {entry.Value}\n");
             }
 
             foreach (Identifier entry in party.Extensions?.GlobalIdentifiers ?? new List<Identifier>())
             {
                 // Global Location Number (GLN) and the like, with the scheme
                 // named.
-                AddText($"{Resources.GlobalId}: {CodeText.Name(En16931.Codes.CodeLists.IdentifierScheme, entry.SchemeId)} {entry.Value}\n");
+                AddText($"{Resources.GlobalId}: {CodeText.Name(CodeLists.IdentifierScheme, entry.SchemeId)} {entry.Value}\n");
             }
 
             if (party.ElectronicAddress != null)
             {
                 // Printed as the scheme name, a colon, then the address.
-                AddLine(CodeText.Name(En16931.Codes.CodeLists.ElectronicAddressScheme, party.ElectronicAddress.SchemeId)
+                AddLine(CodeText.Name(CodeLists.ElectronicAddressScheme, party.ElectronicAddress.SchemeId)
                     + ": " + party.ElectronicAddress.Value);
             }
 

@@ -42,7 +42,7 @@ namespace Dalnevia.Pdf.Invoice
 
             // A unit we have no word for: named from the code list, or the
             // code itself.
-            return CodeText.Name(En16931.Codes.CodeLists.UnitOfMeasure, normalised);
+            return CodeText.Name(CodeLists.UnitOfMeasure, normalised);
         }
     }
 }

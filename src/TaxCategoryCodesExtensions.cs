@@ -21,7 +21,7 @@ namespace Dalnevia.Pdf.Invoice
             if (key.Length == 0 || key == "S")
                 return string.Empty;
 
-            return CodeText.Name(En16931.Codes.CodeLists.TaxCategory, key);
+            return CodeText.Name(CodeLists.TaxCategory, key);
         }
     }
 }

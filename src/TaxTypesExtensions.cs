@@ -26,7 +26,7 @@ namespace Dalnevia.Pdf.Invoice
             if (type == "VAT")
                 return Resources.MwSt;
 
-            return CodeText.Name(En16931.Codes.CodeLists.TaxType, type);
+            return CodeText.Name(CodeLists.TaxType, type);
         }
     }
 }

@@ -1,6 +1,7 @@
 using iText.Kernel.Font;
 using iText.Layout.Properties;
 using Dalnevia.Language.Resources;
+using Dalnevia.Pdf.ERechnung;
 
 namespace Dalnevia.Pdf.Invoice.Sections;
 
@@ -10,7 +11,7 @@ public sealed class InvoiceContext
     /// Attachments are filled while the sections write, so they are complete only after
     /// AttachmentsSection has run.
     /// </summary>
-    private readonly List<Dalnevia.Pdf.ERechnung.AttachmentDescriptor> _attachments = [];
+    private readonly List<AttachmentDescriptor> _attachments = [];
 
     public InvoiceContext(
         En16931.Model.Invoice invoice,
@@ -31,9 +32,9 @@ public sealed class InvoiceContext
 
     public UnitValue FullWidth { get; } = UnitValue.CreatePercentValue(100);
 
-    public IReadOnlyList<Dalnevia.Pdf.ERechnung.AttachmentDescriptor> Attachments => _attachments;
+    public IReadOnlyList<AttachmentDescriptor> Attachments => _attachments;
 
-    public void AddAttachment(Dalnevia.Pdf.ERechnung.AttachmentDescriptor attachment)
+    public void AddAttachment(AttachmentDescriptor attachment)
     {
         _attachments.Add(attachment);
     }
